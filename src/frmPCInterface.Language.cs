@@ -80,6 +80,7 @@ namespace CyroFen
             this.cboUSBPort = new System.Windows.Forms.ComboBox();
             this.txtConsole = new System.Windows.Forms.TextBox();
             this.lblDebug = new System.Windows.Forms.Label();
+            this.btnClearScreen = new System.Windows.Forms.Button();
             this.HeaderPicture = new System.Windows.Forms.PictureBox();
             this.lblLiveDataCapacityLitres = new System.Windows.Forms.Label();
             this.txtLiveCapacity = new System.Windows.Forms.TextBox();
@@ -435,6 +436,7 @@ namespace CyroFen
             this.grpDebug.Controls.Add(this.cboUSBPort);
             this.grpDebug.Controls.Add(this.txtConsole);
             this.grpDebug.Controls.Add(this.lblDebug);
+            this.grpDebug.Controls.Add(this.btnClearScreen);
             this.grpDebug.Name = "grpDebug";
             this.grpDebug.TabStop = false;
             // 
@@ -456,6 +458,13 @@ namespace CyroFen
             // 
             resources.ApplyResources(this.lblDebug, "lblDebug");
             this.lblDebug.Name = "lblDebug";
+            // 
+            // btnClearScreen
+            // 
+            resources.ApplyResources(this.btnClearScreen, "btnClearScreen");
+            this.btnClearScreen.Name = "btnClearScreen";
+            this.btnClearScreen.UseVisualStyleBackColor = true;
+            this.btnClearScreen.Click += new System.EventHandler(this.btnClearScreen_Click);
             // 
             // HeaderPicture
             // 
@@ -574,6 +583,7 @@ namespace CyroFen
         private System.Windows.Forms.GroupBox grpDebug;
         private System.Windows.Forms.TextBox txtConsole;
         private System.Windows.Forms.Label lblDebug;
+        private System.Windows.Forms.Button btnClearScreen;
         private System.Windows.Forms.Button btnLoadFirmware;
         private System.Windows.Forms.Button btnUpdate;
         /// <summary>
