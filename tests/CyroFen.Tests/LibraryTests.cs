@@ -29,14 +29,14 @@ namespace CyroFen.Tests
         {
             string byId = "/dev/serial/by-id";
             string link = Path.Combine(byId, "usb-Silicon_Labs_CP210x_USB_to_UART_Bridge-if00-test");
-            string node = System.IO.Ports.SerialPort.GetPortNames().First();
+            string node = Ui.PortNames().First();
             Directory.CreateDirectory(byId);
             Assert.Equal(0, symlink(node, link));
             try
             {
                 COMPortInfo port = COMPortInfo.GetCOMPortsInfo().Single(p => p.Name == node);
                 Assert.Equal("usb-Silicon Labs CP210x USB to UART Bridge-if00-test (" + node + ")", port.Description);
-                Assert.Equal(System.IO.Ports.SerialPort.GetPortNames().Length, COMPortInfo.GetCOMPortsInfo().Count);
+                Assert.Equal(Ui.PortNames().Length, COMPortInfo.GetCOMPortsInfo().Count);
             }
             finally
             {

@@ -91,7 +91,7 @@ namespace CyroFen.Tests
                 Assert.True(Ui.Find<GroupBox>(form, "grpDebug").Visible);
                 ComboBox ports = Ui.Find<ComboBox>(form, "cboUSBPort");
                 Assert.True(ui.WaitFor(() => ports.Items.Count > 0, 3000));
-                Assert.Equal(System.IO.Ports.SerialPort.GetPortNames().Length, ports.Items.Count);
+                Assert.Equal(Ui.PortNames().Length, ports.Items.Count);
                 TextBox console = Ui.Find<TextBox>(form, "txtConsole");
                 console.AppendText("---> 5349");
                 Ui.Click(form, "btnClearScreen");

@@ -19,6 +19,7 @@ namespace CyroFen.Tests
     {
         readonly Queue<string> replies = new Queue<string>();
         readonly HashSet<Form> answered = new HashSet<Form>();
+        readonly Dictionary<Form, DateTime> shown = new Dictionary<Form, DateTime>();
         public readonly List<string> Messages = new List<string>();
 
         public static void Run(Action<Ui> test)
@@ -56,10 +57,18 @@ namespace CyroFen.Tests
 
         void AnswerOpenDialogs()
         {
+            answered.RemoveWhere(dialog => !dialog.Visible);    // a file dialog's form is shown again
             foreach (Form dialog in Application.OpenForms.Cast<Form>().ToList())
             {
                 if (!dialog.Modal || !dialog.Visible || answered.Contains(dialog))
                     continue;
+                // Mono's file dialog deadlocks when closed while it still makes its thumbnails:
+                // take the second a user takes before answering it.
+                if (!shown.ContainsKey(dialog))
+                    shown[dialog] = DateTime.Now;
+                if (DateTime.Now - shown[dialog] < TimeSpan.FromSeconds(1))
+                    continue;
+                shown.Remove(dialog);
                 answered.Add(dialog);
                 string reply = replies.Count > 0 ? replies.Dequeue() : null;
                 List<Control> controls = All(dialog).ToList();
@@ -148,6 +157,13 @@ namespace CyroFen.Tests
                 if (parent is TabPage)
                     ((TabControl)parent.Parent).SelectedTab = (TabPage)parent;
             ((Button)control).PerformClick();
+        }
+
+        /// <summary>The serial ports as the program's own SerialPort lists them.</summary>
+        public static string[] PortNames()
+        {
+            Type port = typeof(frmPCInterface).GetField("serialPort1", BindingFlags.NonPublic | BindingFlags.Instance).FieldType;
+            return (string[])port.GetMethod("GetPortNames").Invoke(null, null);
         }
 
         public static T Find<T>(Form form, string name) where T : Control
