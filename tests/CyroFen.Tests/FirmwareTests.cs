@@ -1,0 +1,87 @@
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using Xunit;
+
+namespace CyroFen.Tests
+{
+    public class FirmwareTests
+    {
+        public FirmwareTests()
+        {
+            StartTests.FreshSettings();
+        }
+
+        /// <summary>An Intel HEX image of 0x0000..0x7BFF in 16-byte records; one checksum spoilt if asked.</summary>
+        static string Hex(string name, bool spoilt = false)
+        {
+            StringBuilder text = new StringBuilder();
+            for (int address = 0; address < 0x7C00; address += 16)
+            {
+                int sum = 16 + (address >> 8) + (address & 0xFF);
+                text.AppendFormat(":10{0:X4}00", address);
+                for (int i = 0; i < 16; i++)
+                {
+                    text.AppendFormat("{0:X2}", i);
+                    sum += i;
+                }
+                text.AppendFormat("{0:X2}\r\n", spoilt && address == 0x1000 ? 0 : (-sum) & 0xFF);
+            }
+            text.Append(":00000001FF\r\n");
+            string file = Path.Combine(Path.GetTempPath(), name);
+            File.WriteAllText(file, text.ToString());
+            return file;
+        }
+
+        static bool Connected(frmPCInterface form)
+        {
+            return Ui.Field<ToolTip>(form, "toolTip1").GetToolTip(Ui.Find<Label>(form, "lblConnectionStatus")) == "USB device is connected";
+        }
+
+        [Fact]
+        public void UpdatesFirmwareThroughTheBootloaderAndReconnects()
+        {
+            string hex = Hex("Monitor 2.1.hex");
+            using (Monitor monitor = new Monitor(Monitor.WithTable(60, 2, 8)))
+                Ui.Run(ui =>
+                {
+                    frmPCInterface form = ui.Open();
+                    Assert.True(ui.WaitFor(() => Connected(form), 10000));
+                    ui.Answer(hex);
+                    Ui.Click(form, "btnLoadFirmware");
+                    ProgressBar bar = Ui.Find<ProgressBar>(form, "progressBar1");
+                    Assert.Equal("Monitor 2.1.hex", bar.Text);
+
+                    Ui.Click(form, "btnUpdate");
+                    Assert.Single(ui.Messages);
+                    Assert.StartsWith("Update Complete!", ui.Messages[0]);
+                    Assert.Equal(bar.Maximum, bar.Value);
+                    Assert.True(monitor.Said("got force reset"));
+                    Assert.True(ui.WaitFor(() => Connected(form), 10000));
+                });
+        }
+
+        [Fact]
+        public void MissingOrBrokenHexFileIsReported()
+        {
+            string broken = Hex("broken.hex", spoilt: true);
+            using (new Monitor(Monitor.WithTable(60, 2, 8)))
+                Ui.Run(ui =>
+                {
+                    ConfigSettings.WriteSetting("FirmwarePath", "/no/such/firmware.hex");
+                    frmPCInterface form = ui.Open();
+                    Assert.True(ui.WaitFor(() => Connected(form), 10000));
+                    Ui.Click(form, "btnUpdate");
+                    Assert.Equal("Error: Firmware File not found", ui.Messages.Last());
+
+                    ui.Answer(broken);
+                    Ui.Click(form, "btnLoadFirmware");
+                    Ui.Click(form, "btnUpdate");
+                    Assert.Equal("Error: Programming failure, check connection and try again", ui.Messages.Last());
+                    Assert.Equal(2, ui.Messages.Count);
+                    Assert.True(ui.WaitFor(() => Connected(form), 10000));
+                });
+        }
+    }
+}
