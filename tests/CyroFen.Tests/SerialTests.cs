@@ -95,6 +95,29 @@ namespace CyroFen.Tests
         }
 
         [Fact]
+        public void PortThatWillNotOpenShowsTheErrorState()
+        {
+            string byId = "/dev/serial/by-id/usb-Silicon_Labs_CP210x_USB_to_UART_Bridge-if00-port95";
+            Directory.CreateDirectory("/dev/serial/by-id");
+            Process.Start("ln", "-sf /dev/pts/no-such-terminal /dev/ttyUSB95").WaitForExit();
+            Process.Start("ln", "-sf /dev/ttyUSB95 " + byId).WaitForExit();
+            try
+            {
+                Ui.Run(ui =>
+                {
+                    frmPCInterface form = ui.Open();
+                    Assert.True(ui.WaitFor(() => Status(form) == "Error - USB device could not connect", 5000));
+                    Assert.Empty(ui.Messages);
+                });
+            }
+            finally
+            {
+                File.Delete(byId);
+                File.Delete("/dev/ttyUSB95");
+            }
+        }
+
+        [Fact]
         public void DownloadsTheTableFromTheMonitor()
         {
             using (new Monitor(Monitor.WithTable(80, 2, 8)))
