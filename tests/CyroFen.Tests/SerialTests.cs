@@ -91,6 +91,7 @@ namespace CyroFen.Tests
                 File.Delete(byId);
                 socat.Kill();
                 socat.WaitForExit();
+                File.Delete("/dev/ttyUSB96");
             }
         }
 
