@@ -8,8 +8,6 @@ namespace CyroFen.Properties {
         
         private static global::System.Resources.ResourceManager resourceMan;
         
-        private static global::System.Globalization.CultureInfo resourceCulture;
-        
         internal Resources() {
         }
         
@@ -25,21 +23,21 @@ namespace CyroFen.Properties {
         
         internal static System.Drawing.Bitmap ConnectionClosed {
             get {
-                object obj = ResourceManager.GetObject("ConnectionClosed", resourceCulture);
+                object obj = ResourceManager.GetObject("ConnectionClosed");
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
         
         internal static System.Drawing.Bitmap ConnectionError {
             get {
-                object obj = ResourceManager.GetObject("ConnectionError", resourceCulture);
+                object obj = ResourceManager.GetObject("ConnectionError");
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
         
         internal static System.Drawing.Bitmap ConnectionOpen {
             get {
-                object obj = ResourceManager.GetObject("ConnectionOpen", resourceCulture);
+                object obj = ResourceManager.GetObject("ConnectionOpen");
                 return ((System.Drawing.Bitmap)(obj));
             }
         }

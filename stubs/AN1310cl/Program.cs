@@ -123,6 +123,8 @@ namespace AN1310cl
                 Thread.Sleep(150);
                 Say("Writing address: " + block.ToString("X"));
             }
+            // The last 0x40-byte row is written on its own and named last (7BC0 for an image that
+            // fills the memory below the bootloader), which takes the progress bar to its end.
             Thread.Sleep(150);
             Say("Writing address: " + (highest - (highest - lowest) % RowSize).ToString("X"));
             Thread.Sleep(300);

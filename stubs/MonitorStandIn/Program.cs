@@ -143,8 +143,8 @@ namespace CyroFen
             int end = (frame[11] << 8) + frame[12];
             int dataLength = frame.Length - 15;
             string what = (flags & 0x02) != 0 ? "force reset" : (flags & 0x04) != 0 ? "write" : "read";
-            Console.WriteLine("{0:HH:mm:ss.fff} got {1} {2}..{3}, {4} data bytes, flags {5:X2}{6}", DateTime.Now, what, start, end,
-                dataLength, flags, (flags & 0x01) != 0 ? string.Format(", time {0:00}:{1:00}:{2:00}", frame[6], frame[7], frame[8]) : "");
+            Console.WriteLine("{0:HH:mm:ss.fff} got {1} {2}..{3}, {4} data bytes, flags {5:X2}, time {6:00}:{7:00}:{8:00}", DateTime.Now,
+                what, start, end, dataLength, flags, frame[6], frame[7], frame[8]);
             if ((flags & 0x01) != 0)
                 clockOffset = new TimeSpan(frame[6], frame[7], frame[8]) - DateTime.Now.TimeOfDay;
             if ((flags & 0x02) != 0)

@@ -227,7 +227,7 @@ namespace CyroFen.Tests
                     Ui.Find<CheckBox>(form, "chkSendDateTime").Checked = true;
                     Ui.Click(form, "btnUploadLookup");
                     Assert.Equal("Update Complete", ui.Messages.Last());
-                    Assert.True(monitor.Said("time " + DateTime.Now.ToString("HH:")));
+                    Assert.True(monitor.Said("got write 0..289, 290 data bytes, flags 0D, time " + DateTime.Now.ToString("HH:")));
 
                     byte[] memory = monitor.Memory();
                     Assert.Equal(120, (memory[6] << 8) + memory[7]);
