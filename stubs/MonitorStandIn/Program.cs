@@ -18,7 +18,7 @@ namespace CyroFen
     static class Program
     {
         const int MemorySize = 1745, TableStart = 50;
-        const int AnswerDelayMs = 30;          // a monitor behind a USB bridge
+        const int AnswerDelayMs = 20;          // a monitor behind a USB bridge
         const int BytesPerMs = 11;             // a 115200-baud line
         const int LiveEveryMs = 3000;
 
@@ -63,6 +63,7 @@ namespace CyroFen
             Directory.CreateDirectory(Path.GetDirectoryName(byId));
             File.Delete(byId);
             symlink(port, byId);
+            Frame(0x04, 0, 0, new byte[1]);    // compiled before the first question, as firmware answers at once
             Console.WriteLine("Monitor on " + port + " (" + byId + "), memory in " + memoryFile);
 
             FileStream input = new FileStream(own, FileMode.Open, FileAccess.Read, FileShare.ReadWrite, 1);

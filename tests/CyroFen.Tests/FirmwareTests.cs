@@ -54,8 +54,7 @@ namespace CyroFen.Tests
                     Assert.Equal("Monitor 2.1.hex", bar.Text);
 
                     Ui.Click(form, "btnUpdate");
-                    Assert.Single(ui.Messages);
-                    Assert.StartsWith("Update Complete!", ui.Messages[0]);
+                    Assert.Equal(new[] { "Update Complete!" }, ui.Messages.Select(message => message.Split('\r')[0]));
                     Assert.Equal(bar.Maximum, bar.Value);
                     Assert.True(monitor.Said("got force reset"));
                     Assert.True(ui.WaitFor(() => Connected(form), 10000));
@@ -78,8 +77,7 @@ namespace CyroFen.Tests
                     ui.Answer(broken);
                     Ui.Click(form, "btnLoadFirmware");
                     Ui.Click(form, "btnUpdate");
-                    Assert.Equal("Error: Programming failure, check connection and try again", ui.Messages.Last());
-                    Assert.Equal(2, ui.Messages.Count);
+                    Assert.Equal(new[] { "Error: Firmware File not found", "Error: Programming failure, check connection and try again" }, ui.Messages);
                     Assert.True(ui.WaitFor(() => Connected(form), 10000));
                 });
         }

@@ -168,7 +168,7 @@ namespace CyroFen.Tests
                     Assert.Equal(120, Grid(form).Rows.Count);
                     Assert.Equal((Monitor.Litres(119) - 7).ToString(), Grid(form).Rows[119].Cells[1].Value);
                     Assert.Equal("9993  Litres, , 120 cm high", Ui.Find<Label>(form, "lblItems").Text);
-                    Assert.Single(ui.Messages);
+                    Assert.Equal(new[] { "Warning, please ensure the CSV file is properly formatted" }, ui.Messages);
                 });
         }
 
@@ -280,7 +280,7 @@ namespace CyroFen.Tests
                     frmPCInterface form = OpenConnected(ui);
                     ui.Answer("Yes", dump);
                     Ui.Click(form, "btnDataDump");
-                    Assert.Single(ui.Messages);
+                    Assert.Equal(new[] { "Do you want to save the entire data memory to file?" }, ui.Messages);
                 });
             string[] lines = File.ReadAllLines(dump);
             Assert.Equal(366, lines.Length);
