@@ -18,9 +18,10 @@ namespace CyroFen
     static class Program
     {
         const int MemorySize = 1745, TableStart = 50;
-        const int AnswerDelayMs = 20;          // a monitor behind a USB bridge
+        const int AnswerDelayMs = 40;          // a monitor behind a USB bridge
         const int BytesPerMs = 11;             // a 115200-baud line
         const int LiveEveryMs = 3000;
+        const int QuietMs = 5000;              // live data waits while the program is talking to it
 
         static readonly object line = new object();
         static byte[] memory;
@@ -225,7 +226,7 @@ namespace CyroFen
             while (true)
             {
                 Thread.Sleep(LiveEveryMs);
-                if ((DateTime.Now - lastHeard).TotalMilliseconds < 1500)
+                if ((DateTime.Now - lastHeard).TotalMilliseconds < QuietMs)
                     continue;
                 int level, capacity;
                 Litres(out level, out capacity);

@@ -297,7 +297,7 @@ namespace CyroFen.Tests
                 Ui.Run(ui =>
                 {
                     frmPCInterface form = OpenConnected(ui);
-                    Assert.True(ui.WaitFor(() => Ui.Find<TextBox>(form, "txtLiveData").Text == "40", 10000));
+                    Assert.True(ui.WaitFor(() => Ui.Find<TextBox>(form, "txtLiveData").Text == "40", 15000));
                     Assert.Equal("21.7", Ui.Find<TextBox>(form, "txtLiveTempData").Text);
                     int below = Monitor.Litres(120 - 9);
                     Assert.Equal((Monitor.Litres(37) - below).ToString(), Ui.Find<TextBox>(form, "txtLiveLevel").Text);
