@@ -18,7 +18,7 @@ namespace System.IO.Ports
 
     internal class SerialPort : Component
     {
-        const int O_RDWR = 2, O_NOCTTY = 0x100, O_NONBLOCK = 0x800, TCSANOW = 0;
+        const int O_RDWR = 2, O_NOCTTY = 0x100, O_NONBLOCK = 0x800, TCSANOW = 0, TCIFLUSH = 0;
         const short POLLIN = 1;
         const int TIOCSBRK = 0x5427, TIOCCBRK = 0x5428;
 
@@ -81,6 +81,7 @@ namespace System.IO.Ports
                 cfsetspeed(termios, Speed(BaudRate));
                 tcsetattr(handle, TCSANOW, termios);
             }
+            tcflush(handle, TCIFLUSH);    // what arrived while the port was closed is not delivered
             Queue<byte> buffer = new Queue<byte>();
             lock (sync)
             {
@@ -246,6 +247,9 @@ namespace System.IO.Ports
 
         [DllImport("libc")]
         static extern void cfmakeraw(byte[] termios);
+
+        [DllImport("libc")]
+        static extern int tcflush(int fd, int queue);
 
         [DllImport("libc")]
         static extern int cfsetspeed(byte[] termios, uint speed);

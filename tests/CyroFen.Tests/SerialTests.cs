@@ -296,7 +296,9 @@ namespace CyroFen.Tests
             using (new Monitor(Monitor.WithTable(120, 3, 9), ullage: 40, celsius: "21.5"))
                 Ui.Run(ui =>
                 {
+                    Thread.Sleep(7000);    // frames the monitor sent while no one listened are not taken for answers
                     frmPCInterface form = OpenConnected(ui);
+                    Assert.Empty(ui.Messages);
                     Assert.True(ui.WaitFor(() => Ui.Find<TextBox>(form, "txtLiveData").Text == "40", 15000));
                     Assert.Equal("21.7", Ui.Find<TextBox>(form, "txtLiveTempData").Text);
                     int below = Monitor.Litres(120 - 9);
