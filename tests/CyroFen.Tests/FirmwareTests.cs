@@ -49,11 +49,11 @@ namespace CyroFen.Tests
                     frmPCInterface form = ui.Open();
                     Assert.True(ui.WaitFor(() => Connected(form), 10000));
                     ui.Answer(hex);
-                    Ui.Click(form, "btnLoadFirmware");
+                    ui.Click(form, "btnLoadFirmware");
                     ProgressBar bar = Ui.Find<ProgressBar>(form, "progressBar1");
                     Assert.Equal("Monitor 2.1.hex", bar.Text);
 
-                    Ui.Click(form, "btnUpdate");
+                    ui.Click(form, "btnUpdate");
                     Assert.Equal(new[] { "Update Complete!" }, ui.Messages.Select(message => message.Split('\r')[0]));
                     Assert.Equal(bar.Maximum, bar.Value);
                     Assert.True(monitor.Said("got force reset"));
@@ -71,12 +71,12 @@ namespace CyroFen.Tests
                     ConfigSettings.WriteSetting("FirmwarePath", "/no/such/firmware.hex");
                     frmPCInterface form = ui.Open();
                     Assert.True(ui.WaitFor(() => Connected(form), 10000));
-                    Ui.Click(form, "btnUpdate");
+                    ui.Click(form, "btnUpdate");
                     Assert.Equal("Error: Firmware File not found", ui.Messages.Last());
 
                     ui.Answer(broken);
-                    Ui.Click(form, "btnLoadFirmware");
-                    Ui.Click(form, "btnUpdate");
+                    ui.Click(form, "btnLoadFirmware");
+                    ui.Click(form, "btnUpdate");
                     Assert.Equal(new[] { "Error: Firmware File not found", "Error: Programming failure, check connection and try again" }, ui.Messages);
                     Assert.True(ui.WaitFor(() => Connected(form), 10000));
                 });

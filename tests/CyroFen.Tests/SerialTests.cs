@@ -81,7 +81,7 @@ namespace CyroFen.Tests
                     frmPCInterface form = ui.Open();
                     ui.Pump(4000);
                     Assert.Equal(new[] { "Error communicating with monitor" }, ui.Messages);
-                    Ui.Click(form, "btnRefresh");
+                    ui.Click(form, "btnRefresh");
                     Assert.Equal(2, ui.Messages.Count);
                     Assert.NotEqual("USB device is connected", Status(form));
                 });
@@ -126,7 +126,7 @@ namespace CyroFen.Tests
                 {
                     frmPCInterface form = OpenConnected(ui);
                     Grid(form).Rows.Clear();
-                    Ui.Click(form, "btnDownloadLookup");
+                    ui.Click(form, "btnDownloadLookup");
                     Assert.Equal(80, Grid(form).Rows.Count);
                     Assert.Equal("79", Grid(form).Rows[79].Cells[0].Value);
                     Assert.Equal(Monitor.Litres(79).ToString(), Grid(form).Rows[79].Cells[1].Value);
@@ -164,7 +164,7 @@ namespace CyroFen.Tests
                 {
                     frmPCInterface form = OpenConnected(ui);
                     ui.Answer("OK", csv);
-                    Ui.Click(form, "btnLoadLookup");
+                    ui.Click(form, "btnLoadLookup");
                     Assert.Equal(120, Grid(form).Rows.Count);
                     Assert.Equal((Monitor.Litres(119) - 7).ToString(), Grid(form).Rows[119].Cells[1].Value);
                     Assert.Equal("9993  Litres, , 120 cm high", Ui.Find<Label>(form, "lblItems").Text);
@@ -183,7 +183,7 @@ namespace CyroFen.Tests
                     foreach (string file in files)
                     {
                         ui.Answer("OK", file, "OK");
-                        Ui.Click(form, "btnLoadLookup");
+                        ui.Click(form, "btnLoadLookup");
                     }
                     Assert.Equal(new[] { "Error, second column has an incorrect row (x)", "Error, CSV file must be correctly formatted",
                         "Error, the lookup table can be a maximum of 300 elements only", "Error, first column has an incorrect row (sixty-one)" },
@@ -201,9 +201,9 @@ namespace CyroFen.Tests
                 {
                     frmPCInterface form = OpenConnected(ui);
                     ui.Answer("Yes", saved);
-                    Ui.Click(form, "btnSaveLookup");
+                    ui.Click(form, "btnSaveLookup");
                     Grid(form).Rows.Clear();
-                    Ui.Click(form, "btnSaveLookup");
+                    ui.Click(form, "btnSaveLookup");
                     Assert.Equal("You cannot save an empty lookup table", ui.Messages.Last());
                 });
             string[] lines = File.ReadAllLines(saved);
@@ -221,11 +221,11 @@ namespace CyroFen.Tests
                 {
                     frmPCInterface form = OpenConnected(ui);
                     ui.Answer("OK", csv);
-                    Ui.Click(form, "btnLoadLookup");
+                    ui.Click(form, "btnLoadLookup");
                     Ui.Find<NumericUpDown>(form, "spnChangeSensorOffset").Value = 4;
                     Ui.Find<NumericUpDown>(form, "spnChangeOutlet").Value = 11;
                     Ui.Find<CheckBox>(form, "chkSendDateTime").Checked = true;
-                    Ui.Click(form, "btnUploadLookup");
+                    ui.Click(form, "btnUploadLookup");
                     Assert.Equal("Update Complete", ui.Messages.Last());
                     Assert.True(monitor.Said("got write 0..289, 290 data bytes, flags 0D, time " + DateTime.Now.ToString("HH:")));
 
@@ -236,7 +236,7 @@ namespace CyroFen.Tests
                     Assert.Equal(Monitor.Litres(119) - 7, (memory[50 + 238] << 8) + memory[50 + 239]);
 
                     Grid(form).Rows.Clear();
-                    Ui.Click(form, "btnDownloadLookup");
+                    ui.Click(form, "btnDownloadLookup");
                     Assert.Equal(120, Grid(form).Rows.Count);
                     Assert.Equal((Monitor.Litres(0) - 7).ToString(), Grid(form).Rows[0].Cells[1].Value);
                 });
@@ -250,15 +250,15 @@ namespace CyroFen.Tests
                 {
                     frmPCInterface form = OpenConnected(ui);
                     ui.Answer("OK", Csv(49));
-                    Ui.Click(form, "btnLoadLookup");
-                    Ui.Click(form, "btnUploadLookup");
+                    ui.Click(form, "btnLoadLookup");
+                    ui.Click(form, "btnUploadLookup");
                     Assert.Equal("Error, Lookup table needs at least 50 rows", ui.Messages.Last());
 
                     ui.Answer("OK", Csv(60));
-                    Ui.Click(form, "btnLoadLookup");
+                    ui.Click(form, "btnLoadLookup");
                     Ui.Find<NumericUpDown>(form, "spnChangeSensorOffset").Value = 30;
                     Ui.Find<NumericUpDown>(form, "spnChangeOutlet").Value = 21;
-                    Ui.Click(form, "btnUploadLookup");
+                    ui.Click(form, "btnUploadLookup");
                     Assert.Equal("Error, Sensor Offset or Outlet Height is too large", ui.Messages.Last());
                     Assert.Equal(2, Ui.Find<NumericUpDown>(form, "spnChangeSensorOffset").Value);
                     Assert.Equal(8, Ui.Find<NumericUpDown>(form, "spnChangeOutlet").Value);
@@ -279,7 +279,7 @@ namespace CyroFen.Tests
                 {
                     frmPCInterface form = OpenConnected(ui);
                     ui.Answer("Yes", dump);
-                    Ui.Click(form, "btnDataDump");
+                    ui.Click(form, "btnDataDump");
                     Assert.Equal(new[] { "Do you want to save the entire data memory to file?" }, ui.Messages);
                 });
             string[] lines = File.ReadAllLines(dump);

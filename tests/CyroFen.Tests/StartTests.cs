@@ -94,7 +94,7 @@ namespace CyroFen.Tests
                 Assert.Equal(Ui.PortNames().Length, ports.Items.Count);
                 TextBox console = Ui.Find<TextBox>(form, "txtConsole");
                 console.AppendText("---> 5349");
-                Ui.Click(form, "btnClearScreen");
+                ui.Click(form, "btnClearScreen");
                 Assert.Equal("", console.Text);
                 form.Close();
             });
@@ -110,7 +110,7 @@ namespace CyroFen.Tests
             {
                 frmPCInterface form = ui.Open();
                 ui.Answer(hex);
-                Ui.Click(form, "btnLoadFirmware");
+                ui.Click(form, "btnLoadFirmware");
                 Assert.Equal("Chosen Firmware.hex", Ui.Find<ProgressBar>(form, "progressBar1").Text);
                 form.Close();
 

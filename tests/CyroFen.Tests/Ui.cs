@@ -63,16 +63,16 @@ namespace CyroFen.Tests
                 if (!dialog.Modal || !dialog.Visible || answered.Contains(dialog))
                     continue;
                 // Mono's file dialog deadlocks when closed while it still makes its thumbnails:
-                // take the second a user takes before answering it.
+                // take the second a user takes before answering it (a message box takes less).
                 if (!shown.ContainsKey(dialog))
                     shown[dialog] = DateTime.Now;
-                if (DateTime.Now - shown[dialog] < TimeSpan.FromSeconds(1))
+                FieldInfo text = dialog.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                if (DateTime.Now - shown[dialog] < TimeSpan.FromMilliseconds(text != null ? 200 : 1000))
                     continue;
                 shown.Remove(dialog);
                 answered.Add(dialog);
                 string reply = replies.Count > 0 ? replies.Dequeue() : null;
                 List<Control> controls = All(dialog).ToList();
-                FieldInfo text = dialog.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
                 if (text != null)
                 {
                     Messages.Add((string)text.GetValue(dialog));
@@ -149,9 +149,13 @@ namespace CyroFen.Tests
             }
         }
 
-        /// <summary>Brings the button's tab to the front, as a user would, and clicks it.</summary>
-        public static void Click(Form form, string button)
+        /// <summary>
+        /// Brings the button's tab to the front and clicks it, as a user would: after the window has
+        /// drawn what the last step changed.
+        /// </summary>
+        public void Click(Form form, string button)
         {
+            Pump(300);
             Control control = form.Controls.Find(button, true)[0];
             for (Control parent = control.Parent; parent != null; parent = parent.Parent)
                 if (parent is TabPage)
