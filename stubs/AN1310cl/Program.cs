@@ -11,6 +11,7 @@ using System.ComponentModel;
 using System.Globalization;
 using System.IO;
 using System.IO.Ports;
+using System.Linq;
 using System.Threading;
 
 namespace AN1310cl
@@ -111,13 +112,7 @@ namespace AN1310cl
                 return 1;
             }
 
-            long lowest = -1, highest = 0;
-            foreach (long address in image.Keys)
-            {
-                if (lowest < 0)
-                    lowest = address;
-                highest = address;
-            }
+            long lowest = image.Keys.First(), highest = image.Keys.Last();
             for (long block = lowest; block <= highest; block += BlockSize)
             {
                 Thread.Sleep(150);

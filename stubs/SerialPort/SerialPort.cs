@@ -113,14 +113,11 @@ namespace System.IO.Ports
         public void Write(byte[] buffer, int offset, int count)
         {
             EnsureOpen();
-            byte[] chunk = new byte[count];
-            Array.Copy(buffer, offset, chunk, 0, count);
-            int done = 0;
-            while (done < count)
+            while (count > 0)
             {
-                byte[] rest = new byte[count - done];
-                Array.Copy(chunk, done, rest, 0, rest.Length);
-                int written = write(fd, rest, (IntPtr)rest.Length);
+                byte[] rest = new byte[count];
+                Array.Copy(buffer, offset, rest, 0, count);
+                int written = write(fd, rest, (IntPtr)count);
                 if (written < 0)
                 {
                     if (Marshal.GetLastWin32Error() != 11)    // EAGAIN: the line is busy, try again
@@ -128,7 +125,8 @@ namespace System.IO.Ports
                     Thread.Sleep(1);
                     continue;
                 }
-                done += written;
+                offset += written;
+                count -= written;
             }
         }
 

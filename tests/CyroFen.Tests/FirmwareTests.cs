@@ -34,11 +34,6 @@ namespace CyroFen.Tests
             return file;
         }
 
-        static bool Connected(frmPCInterface form)
-        {
-            return Ui.Field<ToolTip>(form, "toolTip1").GetToolTip(Ui.Find<Label>(form, "lblConnectionStatus")) == "USB device is connected";
-        }
-
         [Fact]
         public void UpdatesFirmwareThroughTheBootloaderAndReconnects()
         {
@@ -46,8 +41,7 @@ namespace CyroFen.Tests
             using (Monitor monitor = new Monitor(Monitor.WithTable(60, 2, 8)))
                 Ui.Run(ui =>
                 {
-                    frmPCInterface form = ui.Open();
-                    Assert.True(ui.WaitFor(() => Connected(form), 10000));
+                    frmPCInterface form = ui.OpenConnected();
                     ui.Answer(hex);
                     ui.Click(form, "btnLoadFirmware");
                     ProgressBar bar = Ui.Find<ProgressBar>(form, "progressBar1");
@@ -57,7 +51,7 @@ namespace CyroFen.Tests
                     Assert.Equal(new[] { "Update Complete!" }, ui.Messages.Select(message => message.Split('\r')[0]));
                     Assert.Equal(bar.Maximum, bar.Value);
                     Assert.True(monitor.Said("got force reset"));
-                    Assert.True(ui.WaitFor(() => Connected(form), 10000));
+                    Assert.True(ui.WaitFor(() => Ui.Status(form) == "USB device is connected", 10000));
                 });
         }
 
@@ -69,8 +63,7 @@ namespace CyroFen.Tests
                 Ui.Run(ui =>
                 {
                     ConfigSettings.WriteSetting("FirmwarePath", "/no/such/firmware.hex");
-                    frmPCInterface form = ui.Open();
-                    Assert.True(ui.WaitFor(() => Connected(form), 10000));
+                    frmPCInterface form = ui.OpenConnected();
                     ui.Click(form, "btnUpdate");
                     Assert.Equal("Error: Firmware File not found", ui.Messages.Last());
 
@@ -78,7 +71,7 @@ namespace CyroFen.Tests
                     ui.Click(form, "btnLoadFirmware");
                     ui.Click(form, "btnUpdate");
                     Assert.Equal(new[] { "Error: Firmware File not found", "Error: Programming failure, check connection and try again" }, ui.Messages);
-                    Assert.True(ui.WaitFor(() => Connected(form), 10000));
+                    Assert.True(ui.WaitFor(() => Ui.Status(form) == "USB device is connected", 10000));
                 });
         }
     }

@@ -3,7 +3,6 @@ using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.InteropServices;
 using System.Text;
 using Xunit;
 
@@ -30,8 +29,7 @@ namespace CyroFen.Tests
             string byId = "/dev/serial/by-id";
             string link = Path.Combine(byId, "usb-Silicon_Labs_CP210x_USB_to_UART_Bridge-if00-test");
             string node = Ui.PortNames().First();
-            Directory.CreateDirectory(byId);
-            Assert.Equal(0, symlink(node, link));
+            Monitor.Link(node, link);
             try
             {
                 COMPortInfo port = COMPortInfo.GetCOMPortsInfo().Single(p => p.Name == node);
@@ -44,9 +42,6 @@ namespace CyroFen.Tests
             }
             Assert.Equal("Communications Port (" + node + ")", COMPortInfo.GetCOMPortsInfo().Single(p => p.Name == node).Description);
         }
-
-        [DllImport("libc")]
-        static extern int symlink(string target, string link);
 
         [Fact]
         public void ConnectionScopeReachesOnlyThisMachine()

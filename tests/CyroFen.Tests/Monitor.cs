@@ -68,6 +68,18 @@ namespace CyroFen.Tests
             return memory;
         }
 
+        /// <summary>Makes or replaces a symbolic link, as udev makes device links.</summary>
+        public static void Link(string target, string link)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(link));
+            File.Delete(link);
+            if (symlink(target, link) != 0)
+                throw new IOException("cannot link " + link);
+        }
+
+        [System.Runtime.InteropServices.DllImport("libc")]
+        static extern int symlink(string target, string link);
+
         public static int Litres(int cm)
         {
             return 10000 - 50 * cm;

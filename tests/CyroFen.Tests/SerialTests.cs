@@ -16,18 +16,6 @@ namespace CyroFen.Tests
             StartTests.FreshSettings();
         }
 
-        static string Status(frmPCInterface form)
-        {
-            return Ui.Field<ToolTip>(form, "toolTip1").GetToolTip(Ui.Find<Label>(form, "lblConnectionStatus"));
-        }
-
-        static frmPCInterface OpenConnected(Ui ui)
-        {
-            frmPCInterface form = ui.Open();
-            Assert.True(ui.WaitFor(() => Status(form) == "USB device is connected", 10000));
-            return form;
-        }
-
         static DataGridView Grid(frmPCInterface form)
         {
             return Ui.Find<DataGridView>(form, "UllageSliceDataGrid");
@@ -49,7 +37,7 @@ namespace CyroFen.Tests
             using (Monitor monitor = new Monitor(Monitor.WithTable(120, 3, 9)))
                 Ui.Run(ui =>
                 {
-                    frmPCInterface form = OpenConnected(ui);
+                    frmPCInterface form = ui.OpenConnected();
                     Assert.Equal(120, Grid(form).Rows.Count);
                     Assert.Equal(Monitor.Litres(119).ToString(), Grid(form).Rows[119].Cells[1].Value);
                     Assert.Equal(3, Ui.Find<NumericUpDown>(form, "spnChangeSensorOffset").Value);
@@ -58,10 +46,10 @@ namespace CyroFen.Tests
                     Assert.Contains("CP210x", Ui.Find<ComboBox>(form, "cboUSBPort").Text);
 
                     monitor.Dispose();
-                    Assert.True(ui.WaitFor(() => Status(form) == "USB device is disconnected", 10000));
+                    Assert.True(ui.WaitFor(() => Ui.Status(form) == "USB device is disconnected", 10000));
                     Assert.False(Ui.Find<Button>(form, "btnUploadLookup").Enabled);
                     using (new Monitor(null, memoryFile: monitor.MemoryFile))
-                        Assert.True(ui.WaitFor(() => Status(form) == "USB device is connected", 10000));
+                        Assert.True(ui.WaitFor(() => Ui.Status(form) == "USB device is connected", 10000));
                     Assert.Empty(ui.Messages);
                 });
         }
@@ -74,8 +62,7 @@ namespace CyroFen.Tests
             try
             {
                 Assert.True(SpinWait.SpinUntil(() => File.Exists("/dev/ttyUSB96"), 5000));
-                Directory.CreateDirectory("/dev/serial/by-id");
-                Process.Start("ln", "-sf /dev/ttyUSB96 " + byId).WaitForExit();
+                Monitor.Link("/dev/ttyUSB96", byId);
                 Ui.Run(ui =>
                 {
                     frmPCInterface form = ui.Open();
@@ -83,7 +70,7 @@ namespace CyroFen.Tests
                     Assert.Equal(new[] { "Error communicating with monitor" }, ui.Messages);
                     ui.Click(form, "btnRefresh");
                     Assert.Equal(2, ui.Messages.Count);
-                    Assert.NotEqual("USB device is connected", Status(form));
+                    Assert.NotEqual("USB device is connected", Ui.Status(form));
                 });
             }
             finally
@@ -99,15 +86,14 @@ namespace CyroFen.Tests
         public void PortThatWillNotOpenShowsTheErrorState()
         {
             string byId = "/dev/serial/by-id/usb-Silicon_Labs_CP210x_USB_to_UART_Bridge-if00-port95";
-            Directory.CreateDirectory("/dev/serial/by-id");
-            Process.Start("ln", "-sf /dev/pts/no-such-terminal /dev/ttyUSB95").WaitForExit();
-            Process.Start("ln", "-sf /dev/ttyUSB95 " + byId).WaitForExit();
+            Monitor.Link("/dev/pts/no-such-terminal", "/dev/ttyUSB95");
+            Monitor.Link("/dev/ttyUSB95", byId);
             try
             {
                 Ui.Run(ui =>
                 {
                     frmPCInterface form = ui.Open();
-                    Assert.True(ui.WaitFor(() => Status(form) == "Error - USB device could not connect", 5000));
+                    Assert.True(ui.WaitFor(() => Ui.Status(form) == "Error - USB device could not connect", 5000));
                     Assert.Empty(ui.Messages);
                 });
             }
@@ -124,7 +110,7 @@ namespace CyroFen.Tests
             using (new Monitor(Monitor.WithTable(80, 2, 8)))
                 Ui.Run(ui =>
                 {
-                    frmPCInterface form = OpenConnected(ui);
+                    frmPCInterface form = ui.OpenConnected();
                     Grid(form).Rows.Clear();
                     ui.Click(form, "btnDownloadLookup");
                     Assert.Equal(80, Grid(form).Rows.Count);
@@ -140,7 +126,7 @@ namespace CyroFen.Tests
             using (new Monitor(Monitor.WithTable(60, 2, 8)))
                 Ui.Run(ui =>
                 {
-                    frmPCInterface form = OpenConnected(ui);
+                    frmPCInterface form = ui.OpenConnected();
                     DataGridView grid = Grid(form);
                     foreach (string typed in new[] { "10001", "many", "9999" })
                     {
@@ -162,7 +148,7 @@ namespace CyroFen.Tests
             using (new Monitor(Monitor.WithTable(60, 2, 8)))
                 Ui.Run(ui =>
                 {
-                    frmPCInterface form = OpenConnected(ui);
+                    frmPCInterface form = ui.OpenConnected();
                     ui.Answer("OK", csv);
                     ui.Click(form, "btnLoadLookup");
                     Assert.Equal(120, Grid(form).Rows.Count);
@@ -179,7 +165,7 @@ namespace CyroFen.Tests
             using (new Monitor(Monitor.WithTable(60, 2, 8)))
                 Ui.Run(ui =>
                 {
-                    frmPCInterface form = OpenConnected(ui);
+                    frmPCInterface form = ui.OpenConnected();
                     foreach (string file in files)
                     {
                         ui.Answer("OK", file, "OK");
@@ -199,7 +185,7 @@ namespace CyroFen.Tests
             using (new Monitor(Monitor.WithTable(55, 2, 8)))
                 Ui.Run(ui =>
                 {
-                    frmPCInterface form = OpenConnected(ui);
+                    frmPCInterface form = ui.OpenConnected();
                     ui.Answer("Yes", saved);
                     ui.Click(form, "btnSaveLookup");
                     Grid(form).Rows.Clear();
@@ -219,7 +205,7 @@ namespace CyroFen.Tests
             using (Monitor monitor = new Monitor(Monitor.WithTable(60, 2, 8)))
                 Ui.Run(ui =>
                 {
-                    frmPCInterface form = OpenConnected(ui);
+                    frmPCInterface form = ui.OpenConnected();
                     ui.Answer("OK", csv);
                     ui.Click(form, "btnLoadLookup");
                     Ui.Find<NumericUpDown>(form, "spnChangeSensorOffset").Value = 4;
@@ -248,7 +234,7 @@ namespace CyroFen.Tests
             using (Monitor monitor = new Monitor(Monitor.WithTable(120, 2, 8)))
                 Ui.Run(ui =>
                 {
-                    frmPCInterface form = OpenConnected(ui);
+                    frmPCInterface form = ui.OpenConnected();
                     ui.Answer("OK", Csv(49));
                     ui.Click(form, "btnLoadLookup");
                     ui.Click(form, "btnUploadLookup");
@@ -277,7 +263,7 @@ namespace CyroFen.Tests
             using (new Monitor(memory))
                 Ui.Run(ui =>
                 {
-                    frmPCInterface form = OpenConnected(ui);
+                    frmPCInterface form = ui.OpenConnected();
                     ui.Answer("Yes", dump);
                     ui.Click(form, "btnDataDump");
                     Assert.Equal(new[] { "Do you want to save the entire data memory to file?" }, ui.Messages);
@@ -297,7 +283,7 @@ namespace CyroFen.Tests
                 Ui.Run(ui =>
                 {
                     Thread.Sleep(7000);    // frames the monitor sent while no one listened are not taken for answers
-                    frmPCInterface form = OpenConnected(ui);
+                    frmPCInterface form = ui.OpenConnected();
                     Assert.Empty(ui.Messages);
                     Assert.True(ui.WaitFor(() => Ui.Find<TextBox>(form, "txtLiveData").Text == "40", 15000));
                     Assert.Equal("21.7", Ui.Find<TextBox>(form, "txtLiveTempData").Text);

@@ -113,6 +113,20 @@ namespace CyroFen.Tests
             return form;
         }
 
+        /// <summary>The connection status as the window shows it: the status icon's tooltip.</summary>
+        public static string Status(frmPCInterface form)
+        {
+            return Field<ToolTip>(form, "toolTip1").GetToolTip(Find<Label>(form, "lblConnectionStatus"));
+        }
+
+        /// <summary>Opens the window and waits until it has found and connected to the monitor.</summary>
+        public frmPCInterface OpenConnected()
+        {
+            frmPCInterface form = Open();
+            Xunit.Assert.True(WaitFor(() => Status(form) == "USB device is connected", 10000));
+            return form;
+        }
+
         public void Pump(int milliseconds)
         {
             DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
