@@ -489,8 +489,8 @@ namespace CyroFen
                     saveFileDialog1.InitialDirectory = Path.GetDirectoryName(Application.ExecutablePath) + "\\LookupTables";
                     saveFileDialog1.Title = SaveLookupTitle;
                     saveFileDialog1.FileName = CSVFilename;
-                    openFileDialog1.Filter = CSVFilenameFilter;
-                    openFileDialog1.DefaultExt = "*.csv";
+                    saveFileDialog1.Filter = CSVFilenameFilter;
+                    saveFileDialog1.DefaultExt = "*.csv";
                     if (saveFileDialog1.ShowDialog() == DialogResult.OK)
                     {
                         try
@@ -1214,8 +1214,8 @@ namespace CyroFen
             saveFileDialog1.InitialDirectory = Path.GetDirectoryName(Application.ExecutablePath) + "\\DataDumps";
             saveFileDialog1.Title = DumpHistoryTitle;
             saveFileDialog1.FileName = DumpCSVFileName;
-            openFileDialog1.Filter = CSVFilenameFilter;
-            openFileDialog1.DefaultExt = "*.csv";
+            saveFileDialog1.Filter = CSVFilenameFilter;
+            saveFileDialog1.DefaultExt = "*.csv";
             if (saveFileDialog1.ShowDialog() == DialogResult.OK)
             {
                 try

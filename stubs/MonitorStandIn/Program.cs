@@ -51,7 +51,7 @@ namespace CyroFen
             if (File.Exists(memoryFile))
                 Array.Copy(File.ReadAllBytes(memoryFile), memory, Math.Min(MemorySize, (int)new FileInfo(memoryFile).Length));
             else
-                memory[0] = 0xCC;
+                FactorySettings();
 
             Process socat = Process.Start(new ProcessStartInfo("socat", "PTY,link=" + own + ",raw,echo=0 PTY,link=" + port + ",raw,echo=0") { UseShellExecute = false });
             for (int i = 0; i < 100 && !(File.Exists(own) && File.Exists(port)); i++)
@@ -85,6 +85,26 @@ namespace CyroFen
             File.Delete(own);
             Console.WriteLine("Monitor stopped");
             return 0;
+        }
+
+        /// <summary>
+        /// A monitor leaves the factory set up and holding a table: 100 rows, litres falling evenly from
+        /// 5000 at 0 cm to 50 at 99 cm, sensor offset 2 and outlet height 8; the history is empty.
+        /// </summary>
+        static void FactorySettings()
+        {
+            const int rows = 100;
+            memory[0] = 0xCC;
+            memory[6] = rows >> 8;
+            memory[7] = rows & 0xFF;
+            memory[39] = 2;
+            memory[40] = 8;
+            for (int cm = 0; cm < rows; cm++)
+            {
+                int litres = 5000 - cm * 50;
+                memory[TableStart + cm * 2] = (byte)(litres >> 8);
+                memory[TableStart + cm * 2 + 1] = (byte)litres;
+            }
         }
 
         /// <summary>Collects bytes into frames; what is not a whole frame with a good CRC is dropped.</summary>

@@ -181,7 +181,7 @@ namespace CyroFen.Tests
         [Fact]
         public void SavesTheTableAsCsvAndRefusesAnEmptyOne()
         {
-            string saved = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".csv");
+            string saved = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             using (new Monitor(Monitor.WithTable(55, 2, 8)))
                 Ui.Run(ui =>
                 {
@@ -192,7 +192,7 @@ namespace CyroFen.Tests
                     ui.Click(form, "btnSaveLookup");
                     Assert.Equal("You cannot save an empty lookup table", ui.Messages.Last());
                 });
-            string[] lines = File.ReadAllLines(saved);
+            string[] lines = File.ReadAllLines(saved + ".csv");
             Assert.Equal(56, lines.Length);
             Assert.Equal(";Ullage,Litres", lines[0]);
             Assert.Equal("54," + Monitor.Litres(54), lines[55]);
