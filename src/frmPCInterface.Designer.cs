@@ -74,6 +74,7 @@ namespace CyroFen
 
         byte[] ReceivedSerialByteArray = new byte[768];
         int ArrayPos = 0;
+        readonly object ReceiveLock = new object();     // the buffer, ArrayPos and DataReceived are shared with the serial port's thread
 
         StreamWriter log;
 
@@ -189,27 +190,30 @@ namespace CyroFen
         {
             try
             {
-                // Get next array byte in the buffer
-                ReceivedSerialByteArray[ArrayPos++] = (byte)serialPort1.ReadByte();
-
-                if ((ReceivedSerialByteArray[0] == 0x53) && (ArrayPos <= 768))
+                lock (ReceiveLock)
                 {
-                    int length = ReceivedSerialByteArray[2] << 8;
-                    length += ReceivedSerialByteArray[3];
-                    if ((ArrayPos >= length) && (length > 0))
+                    // Get next array byte in the buffer
+                    ReceivedSerialByteArray[ArrayPos++] = (byte)serialPort1.ReadByte();
+
+                    if ((ReceivedSerialByteArray[0] == 0x53) && (ArrayPos < 768))
                     {
-                        DataReceived = true;
-                        ArrayPos = 0;
+                        int length = ReceivedSerialByteArray[2] << 8;
+                        length += ReceivedSerialByteArray[3];
+                        if ((ArrayPos >= length) && (length > 0))
+                        {
+                            DataReceived = true;
+                            ArrayPos = 0;
+                        }
+                        else
+                            if (serialPort1.BytesToRead > 0)
+                                SerialDataReceived(sender, e);
                     }
                     else
-                        if (serialPort1.BytesToRead > 0)
-                            SerialDataReceived(sender, e);
-                }
-                else
-                {
-                    ArrayPos = 0;
-                    serialPort1.DiscardInBuffer();
-                    DataReceived = false;
+                    {
+                        ArrayPos = 0;
+                        serialPort1.DiscardInBuffer();
+                        DataReceived = false;
+                    }
                 }
             }
             catch (Exception)
@@ -281,13 +285,18 @@ namespace CyroFen
 
         private void timer2_Tick(object sender, EventArgs e)
         {
-            ParseIncomingData();
+            lock (ReceiveLock)
+                ParseIncomingData();
         }
                       
         private void ClearRXBuffer()
         {
-            for (int Index = 0; Index < 768; Index++)
-                ReceivedSerialByteArray[Index] = 0x00;
+            lock (ReceiveLock)
+            {
+                for (int Index = 0; Index < 768; Index++)
+                    ReceivedSerialByteArray[Index] = 0x00;
+                ArrayPos = 0;
+            }
         }
 
         private byte[] SendReceiveDataFromUnit(int StartAddress, int EndAddress, int WaitTime, byte[] DataToSend, bool ForceRecalculate, bool ForceReset, ref byte Acks)
@@ -371,21 +380,24 @@ namespace CyroFen
 
             byte[] ReturnedData = null; 
 
-            if (DataReceived)
+            lock (ReceiveLock)
             {
-                if (ParseIncomingData())
+                if (DataReceived)
                 {
-                    Acks = ReceivedSerialByteArray[5];
-                    if ((DataLength == 0))
+                    if (ParseIncomingData())
                     {
-                        if (StartAddress <= EndAddress)
+                        Acks = ReceivedSerialByteArray[5];
+                        if ((DataLength == 0))
                         {
-                            ReturnedData = new byte[((EndAddress) - (StartAddress)) + 1];
-                            Array.Copy(ReceivedSerialByteArray, 13, ReturnedData, 0, (((EndAddress) - (StartAddress)) + 1));
-                            return ReturnedData;
+                            if (StartAddress <= EndAddress)
+                            {
+                                ReturnedData = new byte[((EndAddress) - (StartAddress)) + 1];
+                                Array.Copy(ReceivedSerialByteArray, 13, ReturnedData, 0, (((EndAddress) - (StartAddress)) + 1));
+                                return ReturnedData;
+                            }
                         }
-                    }
-                }           
+                    }           
+                }
             }
             return null;
         }
@@ -588,6 +600,7 @@ namespace CyroFen
         private bool InitiateBreak()
         {
             Process myProcess = null;
+            bool started = false;
             try
             {
                 ComboItem item = (ComboItem)this.cboUSBPort.SelectedItem;
@@ -616,11 +629,15 @@ namespace CyroFen
                 myProcess.EnableRaisingEvents = true;
                 myProcess.OutputDataReceived += new DataReceivedEventHandler(SortOutputHandler);
                 myProcess.ErrorDataReceived += new DataReceivedEventHandler(ErrorOutputHandler);
-                myProcess.Start();
+                started = myProcess.Start();
                 myProcess.BeginOutputReadLine();
+                myProcess.BeginErrorReadLine();
 
                 while (true)
                 {
+                    bool exited = myProcess.HasExited;
+                    if (exited)
+                        myProcess.WaitForExit();    // its last lines reach ReturnString first
                     if (ReturnString != null)
                     {
                         System.Threading.Thread.Sleep(100);
@@ -642,6 +659,8 @@ namespace CyroFen
                             return true;                            
                         }
                     }
+                    if (exited)
+                        break;
                 }
             }
             catch
@@ -653,8 +672,9 @@ namespace CyroFen
             {
                 if (myProcess != null)
                 {
-                    if (!myProcess.HasExited)
+                    if (started && !myProcess.HasExited)
                         myProcess.Kill();
+                    myProcess.Dispose();
                     myProcess = null;
                 }
             }
@@ -740,6 +760,7 @@ namespace CyroFen
         private bool ProgramUnit(string Filename)
         {
             Process myProcess = null;
+            bool started = false;
             try
             {
                 System.Threading.Thread.Sleep(1000);
@@ -757,11 +778,15 @@ namespace CyroFen
                 myProcess.EnableRaisingEvents = true;
                 myProcess.OutputDataReceived += new DataReceivedEventHandler(SortOutputHandler);
                 myProcess.ErrorDataReceived += new DataReceivedEventHandler(ErrorOutputHandler);
-                myProcess.Start();                
+                started = myProcess.Start();                
                 myProcess.BeginOutputReadLine();
+                myProcess.BeginErrorReadLine();
                 string Pos = "";
                 while (true)
                 {
+                    bool exited = myProcess.HasExited;
+                    if (exited)
+                        myProcess.WaitForExit();    // its last lines reach ReturnString first
                     if (ReturnString.IndexOf("address") > -1)
                     {
                         Pos = ReturnString.Substring(ReturnString.IndexOf("address") + 9);
@@ -798,6 +823,8 @@ namespace CyroFen
                     }
                     if (ReturnString.IndexOf("complete") > -1)
                         return true;
+                    if (exited)
+                        break;
                 }
             }
             catch
@@ -807,8 +834,9 @@ namespace CyroFen
             }
             finally
             {
-                if (!myProcess.HasExited)
+                if (started && !myProcess.HasExited)
                     myProcess.Kill();
+                myProcess.Dispose();
                 myProcess = null;
             }
             return false;
@@ -817,6 +845,7 @@ namespace CyroFen
         private bool RestartUnit(bool Mode)
         {
             Process myProcess = null;
+            bool started = false;
             try
             {
                 System.Threading.Thread.Sleep(1000);
@@ -835,13 +864,17 @@ namespace CyroFen
                 myProcess.EnableRaisingEvents = true;
                 myProcess.OutputDataReceived += new DataReceivedEventHandler(SortOutputHandler);
                 myProcess.ErrorDataReceived += new DataReceivedEventHandler(ErrorOutputHandler);
-                myProcess.Start();
+                started = myProcess.Start();
                 myProcess.BeginOutputReadLine();
+                myProcess.BeginErrorReadLine();
 
                 if (!Mode)
                 {
                     while (true)
                     {
+                        bool exited = myProcess.HasExited;
+                        if (exited)
+                            myProcess.WaitForExit();    // its last lines reach ReturnString first
                         System.Threading.Thread.Sleep(5);
                         if (ReturnString.IndexOf("Could not open COM") > -1)
                         {
@@ -865,6 +898,8 @@ namespace CyroFen
                         }
                         if (ReturnString.IndexOf("Revision") > -1)
                             return true;
+                        if (exited)
+                            break;
                     }
                 }
                 else
@@ -878,8 +913,9 @@ namespace CyroFen
             finally
             {
                 System.Threading.Thread.Sleep(100);
-                if (!myProcess.HasExited)
+                if (started && !myProcess.HasExited)
                     myProcess.Kill();
+                myProcess.Dispose();
                 myProcess = null;
             }
             return false;
@@ -1243,10 +1279,11 @@ namespace CyroFen
                             if (HistoryArray[TodaysDayNumber, 0] > 0)
                             {
                                 RealNumber = HistoryArray[TodaysDayNumber, 0] / 10.0f - SensorOffset;                                  
+                                RealNumber = Math.Max(0, Math.Min(RealNumber, FileLength - 1));    // above the sensor offset: full; below the last row: the last row
                                 L1 = LookupArray[(int)RealNumber];
-                                L2 = LookupArray[(int)RealNumber+1];
+                                L2 = LookupArray[Math.Min((int)RealNumber + 1, FileLength - 1)];
                                 NewReading = (int)(L2 + (L1 - L2) * (1 - (RealNumber - (int)RealNumber)));
-                                V2 = LookupArray[FileLength-OutletOffset];
+                                V2 = OutletOffset > 0 ? LookupArray[FileLength - OutletOffset] : 0;    // nothing lies below an outlet at the bottom
                                 NewReading = NewReading - V2;  
                             }
                             else

@@ -5,6 +5,7 @@
 //   AN1310cl.exe /d <port> /b <baud> /p "<hex file>"     program the Intel HEX file, block by block
 //   AN1310cl.exe /d <port> /b <baud> /r                  run the application
 // There is no bootloader behind the port: the HEX file is read and checked, not written anywhere.
+// Progress goes to standard output, errors to standard error.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -30,7 +31,7 @@ namespace AN1310cl
             }
             catch (Exception)
             {
-                Say("Could not open COM port " + port);
+                Complain("Could not open COM port " + port);
                 return 1;
             }
             try
@@ -70,6 +71,13 @@ namespace AN1310cl
             Console.Out.Flush();
         }
 
+        /// <summary>Errors go to standard error, as the utility writes them.</summary>
+        static void Complain(string line)
+        {
+            Console.Error.WriteLine(line);
+            Console.Error.Flush();
+        }
+
         static int ProgramHex(string file)
         {
             string[] lines;
@@ -79,7 +87,7 @@ namespace AN1310cl
             }
             catch (Exception)
             {
-                Say("Could not open file " + file);
+                Complain("Could not open file " + file);
                 return 1;
             }
             SortedDictionary<long, byte> image = new SortedDictionary<long, byte>();
@@ -92,7 +100,7 @@ namespace AN1310cl
                 byte[] record = Record(line);
                 if (record == null)
                 {
-                    Say("HEX file failure: bad record on line " + (number + 1));
+                    Complain("HEX file failure: bad record on line " + (number + 1));
                     return 1;
                 }
                 int length = record[0], address = (record[1] << 8) + record[2], type = record[3];
@@ -108,7 +116,7 @@ namespace AN1310cl
             }
             if (image.Count == 0)
             {
-                Say("HEX file failure: no data");
+                Complain("HEX file failure: no data");
                 return 1;
             }
 

@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -73,6 +74,47 @@ namespace CyroFen.Tests
                     Assert.Equal(new[] { "Error: Firmware File not found", "Error: Programming failure, check connection and try again" }, ui.Messages);
                     Assert.True(ui.WaitFor(() => Ui.Status(form) == "USB device is connected", 10000));
                 });
+        }
+
+        [Fact]
+        public void BootloaderThatIsMissingOrEndsWithoutItsAnswerLeavesTheProgramWorking()
+        {
+            string bootloader = Path.Combine(Path.GetDirectoryName(typeof(frmPCInterface).Assembly.Location), "BootLoader", "AN1310cl.exe");
+            string[] scripts =
+            {
+                null,                                                                   // not there
+                "exit 1",                                                               // ends at the break
+                "case \"$*\" in *' /a') echo 'BREAK asserted';; esac",                  // ends while programming
+                "case \"$*\" in *' /a') echo 'BREAK asserted';; *' /p '*) echo 'Programming complete';; esac",   // ends at the restart
+                "echo 'BREAK asserted'; rm \"$0\"",                                     // gone before programming
+            };
+            File.Move(bootloader, bootloader + ".real");
+            try
+            {
+                using (new Monitor(Monitor.WithTable(60, 2, 8)))
+                    Ui.Run(ui =>
+                    {
+                        ConfigSettings.WriteSetting("FirmwarePath", Hex("Monitor 2.1.hex"));
+                        frmPCInterface form = ui.OpenConnected();
+                        foreach (string script in scripts)
+                        {
+                            File.Delete(bootloader);
+                            if (script != null)
+                            {
+                                File.WriteAllText(bootloader, "#!/bin/sh\n" + script + "\n");
+                                Process.Start("chmod", "+x \"" + bootloader + "\"").WaitForExit();
+                            }
+                            ui.Click(form, "btnUpdate");
+                            Assert.True(ui.WaitFor(() => Ui.Status(form) == "USB device is connected", 10000), script);
+                        }
+                        Assert.Empty(ui.Messages);
+                    });
+            }
+            finally
+            {
+                File.Delete(bootloader);
+                File.Move(bootloader + ".real", bootloader);
+            }
         }
     }
 }

@@ -51,6 +51,14 @@ namespace CyroFen.Tests
             return File.ReadAllBytes(MemoryFile);
         }
 
+        /// <summary>Puts bytes on the line from the monitor's end, beside the stand-in's own frames.</summary>
+        public void Put(params byte[] bytes)
+        {
+            string end = Path.Combine(Path.GetTempPath(), "monitor-standin-" + process.Id);
+            using (FileStream line = new FileStream(end, FileMode.Open, FileAccess.Write, FileShare.ReadWrite, 1))
+                line.Write(bytes, 0, bytes.Length);
+        }
+
         /// <summary>A set-up monitor whose table has the given rows: 10000 litres less 50 a cm.</summary>
         public static byte[] WithTable(int rows, int offset, int outlet)
         {

@@ -107,11 +107,12 @@ namespace CyroFen.Tests
         [Fact]
         public void DownloadsTheTableFromTheMonitor()
         {
-            using (new Monitor(Monitor.WithTable(80, 2, 8)))
+            using (Monitor monitor = new Monitor(Monitor.WithTable(80, 2, 8)))
                 Ui.Run(ui =>
                 {
                     frmPCInterface form = ui.OpenConnected();
                     Grid(form).Rows.Clear();
+                    monitor.Put(0x53, 0x49, 0x00, 0x16, 0x01, 0x10, 0, 0, 0, 0);    // a live-data frame cut short
                     ui.Click(form, "btnDownloadLookup");
                     Assert.Equal(80, Grid(form).Rows.Count);
                     Assert.Equal("79", Grid(form).Rows[79].Cells[0].Value);
@@ -259,6 +260,8 @@ namespace CyroFen.Tests
             memory[20] = 10;                                       // today's index
             memory[650 + 5 * 3 + 1] = 0x01; memory[650 + 5 * 3 + 2] = 0xC5;       // day 5: 453 mm
             memory[650 + 200 * 3 + 1] = 0x02; memory[650 + 200 * 3 + 2] = 0xBC;   // day 200: 700 mm
+            memory[650 + 100 * 3 + 2] = 12;                                        // day 100: 12 mm, inside the sensor offset
+            memory[650 + 300 * 3 + 1] = 0x04; memory[650 + 300 * 3 + 2] = 0xE2;   // day 300: 1250 mm, past the last row
             string dump = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".csv");
             using (new Monitor(memory))
                 Ui.Run(ui =>
@@ -266,20 +269,28 @@ namespace CyroFen.Tests
                     frmPCInterface form = ui.OpenConnected();
                     ui.Answer("Yes", dump);
                     ui.Click(form, "btnDataDump");
-                    Assert.Equal(new[] { "Do you want to save the entire data memory to file?" }, ui.Messages);
+                    Ui.Find<NumericUpDown>(form, "spnChangeOutlet").Value = 0;
+                    ui.Click(form, "btnUploadLookup");
+                    ui.Answer("Yes", dump + ".outlet0");
+                    ui.Click(form, "btnDataDump");
+                    Assert.Equal(new[] { "Do you want to save the entire data memory to file?", "Update Complete",
+                        "Do you want to save the entire data memory to file?" }, ui.Messages);
                 });
             string[] lines = File.ReadAllLines(dump);
             Assert.Equal(366, lines.Length);
             int below = Monitor.Litres(120 - 9);
             Assert.StartsWith("190," + (Monitor.Litres(67) - below) + ",70,", lines[190]);
             Assert.StartsWith("360," + (Monitor.Litres(43) + 35 - below) + ",45.3,", lines[360]);
-            Assert.Equal(363, lines.Skip(1).Count(line => line.Split(',')[1] == "0"));
+            Assert.StartsWith("90," + (Monitor.Litres(0) - below) + ",1.2,", lines[90]);
+            Assert.StartsWith("290," + (Monitor.Litres(119) - below) + ",125,", lines[290]);
+            Assert.Equal(361, lines.Skip(1).Count(line => line.Split(',')[1] == "0"));
+            Assert.StartsWith("190," + Monitor.Litres(67) + ",70,", File.ReadAllLines(dump + ".outlet0")[190]);
         }
 
         [Fact]
         public void ShowsLiveDataTheMonitorSendsByItself()
         {
-            using (new Monitor(Monitor.WithTable(120, 3, 9), ullage: 40, celsius: "21.5"))
+            using (Monitor monitor = new Monitor(Monitor.WithTable(120, 3, 9), ullage: 40, celsius: "21.5"))
                 Ui.Run(ui =>
                 {
                     Thread.Sleep(7000);    // frames the monitor sent while no one listened are not taken for answers
@@ -290,6 +301,10 @@ namespace CyroFen.Tests
                     int below = Monitor.Litres(120 - 9);
                     Assert.Equal((Monitor.Litres(37) - below).ToString(), Ui.Find<TextBox>(form, "txtLiveLevel").Text);
                     Assert.Equal((Monitor.Litres(0) - below).ToString(), Ui.Find<TextBox>(form, "txtLiveCapacity").Text);
+
+                    monitor.Put(new byte[] { 0x53, 0x49, 0x00, 0x00 }.Concat(new byte[800]).ToArray());
+                    Ui.Find<TextBox>(form, "txtLiveData").Text = "";
+                    Assert.True(ui.WaitFor(() => Ui.Find<TextBox>(form, "txtLiveData").Text == "40", 10000));
                 });
         }
     }

@@ -41,6 +41,7 @@ namespace CyroFen.Tests
                 }
             });
             thread.SetApartmentState(ApartmentState.STA);
+            thread.IsBackground = true;    // a hung window fails its test and does not keep the runner alive
             thread.Start();
             if (!thread.Join(TimeSpan.FromMinutes(3)))
                 throw new TimeoutException("the UI thread did not finish");
