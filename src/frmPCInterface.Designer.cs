@@ -1279,7 +1279,7 @@ namespace CyroFen
                             if (HistoryArray[TodaysDayNumber, 0] > 0)
                             {
                                 RealNumber = HistoryArray[TodaysDayNumber, 0] / 10.0f - SensorOffset;                                  
-                                RealNumber = Math.Max(0, Math.Min(RealNumber, FileLength - 1));    // above the sensor offset: full; below the last row: the last row
+                                RealNumber = Math.Max(0, Math.Min(RealNumber, FileLength - 1));    // an ullage inside the sensor offset reads the first row, one past the table the last
                                 L1 = LookupArray[(int)RealNumber];
                                 L2 = LookupArray[Math.Min((int)RealNumber + 1, FileLength - 1)];
                                 NewReading = (int)(L2 + (L1 - L2) * (1 - (RealNumber - (int)RealNumber)));

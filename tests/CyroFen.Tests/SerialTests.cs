@@ -302,7 +302,7 @@ namespace CyroFen.Tests
                     Assert.Equal((Monitor.Litres(37) - below).ToString(), Ui.Find<TextBox>(form, "txtLiveLevel").Text);
                     Assert.Equal((Monitor.Litres(0) - below).ToString(), Ui.Find<TextBox>(form, "txtLiveCapacity").Text);
 
-                    monitor.Put(new byte[] { 0x53, 0x49, 0x00, 0x00 }.Concat(new byte[800]).ToArray());
+                    monitor.Put(new byte[] { 0x53, 0x49, 0x00, 0x00 }.Concat(new byte[800]).ToArray());    // length 0, longer than the buffer
                     Ui.Find<TextBox>(form, "txtLiveData").Text = "";
                     Assert.True(ui.WaitFor(() => Ui.Find<TextBox>(form, "txtLiveData").Text == "40", 10000));
                 });
