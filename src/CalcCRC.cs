@@ -16,17 +16,15 @@ namespace CyroFen
 
             for (i = 0; i < MyDataLen; i++)
             {
-                CRCNum = (UInt16)(((uint)CRCNum >> 8) | ((uint)CRCNum << 8));
-                CRCNum = (UInt16)((uint)CRCNum ^ MyData[i]);
-                CRCNum = (UInt16)((uint)CRCNum ^ (((uint)CRCNum & 0xff) >> 4));
+                CRCNum = (UInt16)((CRCNum >> 8) | (CRCNum << 8));
+                CRCNum = (UInt16)(CRCNum ^ MyData[i]);
+                CRCNum = (UInt16)(CRCNum ^ ((CRCNum & 0xff) >> 4));
                 // The UInt16 cast drops bits shifted past bit 15.
-                CRCNum = (UInt16)((uint)CRCNum ^ ((((uint)CRCNum << 8) << 4)));
-                CRCNum = (UInt16)((uint)CRCNum ^ ((((uint)CRCNum & 0xff) << 4) << 1));
+                CRCNum = (UInt16)(CRCNum ^ ((CRCNum << 8) << 4));
+                CRCNum = (UInt16)(CRCNum ^ (((CRCNum & 0xff) << 4) << 1));
             }
 
-            UInt16 FlipCRC = CRCNum;
-
-            return (FlipCRC);
+            return CRCNum;
         }
 
     }
