@@ -195,7 +195,7 @@ namespace CyroFen
                     // Get next array byte in the buffer
                     ReceivedSerialByteArray[ArrayPos++] = (byte)serialPort1.ReadByte();
 
-                    if ((ReceivedSerialByteArray[0] == 0x53) && (ArrayPos < 768))
+                    if ((ReceivedSerialByteArray[0] == 0x53) && (ArrayPos < ReceivedSerialByteArray.Length))
                     {
                         int length = ReceivedSerialByteArray[2] << 8;
                         length += ReceivedSerialByteArray[3];
@@ -219,9 +219,6 @@ namespace CyroFen
             catch (Exception)
             {
             }
-            finally 
-            { 
-            }
         }
 
         private bool ParseIncomingData()
@@ -230,7 +227,7 @@ namespace CyroFen
             {
                 if (DataReceived)
                 {
-                    if ((ReceivedSerialByteArray[0] == 0x53))
+                    if (ReceivedSerialByteArray[0] == 0x53)
                     {
                         int length = ReceivedSerialByteArray[2] << 8;
                         length += ReceivedSerialByteArray[3];
@@ -293,7 +290,7 @@ namespace CyroFen
         {
             lock (ReceiveLock)
             {
-                for (int Index = 0; Index < 768; Index++)
+                for (int Index = 0; Index < ReceivedSerialByteArray.Length; Index++)
                     ReceivedSerialByteArray[Index] = 0x00;
                 ArrayPos = 0;
             }
@@ -387,12 +384,12 @@ namespace CyroFen
                     if (ParseIncomingData())
                     {
                         Acks = ReceivedSerialByteArray[5];
-                        if ((DataLength == 0))
+                        if (DataLength == 0)
                         {
                             if (StartAddress <= EndAddress)
                             {
-                                ReturnedData = new byte[((EndAddress) - (StartAddress)) + 1];
-                                Array.Copy(ReceivedSerialByteArray, 13, ReturnedData, 0, (((EndAddress) - (StartAddress)) + 1));
+                                ReturnedData = new byte[EndAddress - StartAddress + 1];
+                                Array.Copy(ReceivedSerialByteArray, 13, ReturnedData, 0, EndAddress - StartAddress + 1);
                                 return ReturnedData;
                             }
                         }
@@ -995,9 +992,6 @@ namespace CyroFen
                 lblConnectionStatus.Image = global::CyroFen.Properties.Resources.ConnectionError;
                 toolTip1.SetToolTip(lblConnectionStatus, ToolTipDeviceConnectError);
             }
-            finally
-            {
-            }
         }
 
         private void UpdateSpinEditMaxValues(int TankHeight)
@@ -1011,7 +1005,6 @@ namespace CyroFen
         {
             try
             {
-                ComboItem item = (ComboItem)this.cboUSBPort.SelectedItem;
                 if (this.serialPort1.IsOpen)
                 {
                     this.serialPort1.Close();
@@ -1071,7 +1064,7 @@ namespace CyroFen
 
                     ReceivedData[5] = 0x03;   // Upload options permanently enabled           
                     int FileLength = UllageSliceDataGrid.Rows.Count;
-                    ReceivedData[6] = (byte)(FileLength >> 8); ;
+                    ReceivedData[6] = (byte)(FileLength >> 8);
                     ReceivedData[7] = (byte)FileLength;
 
                     if ((spnChangeOutlet.Value + spnChangeSensorOffset.Value + 10) > FileLength)
