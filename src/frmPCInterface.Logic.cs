@@ -1199,8 +1199,8 @@ namespace CyroFen
                 return;
             }
 
-            byte[] HistoryArray1 = SendReceiveDataFromUnit(50, 649, 10, null, false, false, ref ack);
-            if (HistoryArray1 == null)
+            byte[] LookupData = SendReceiveDataFromUnit(50, 649, 10, null, false, false, ref ack);
+            if (LookupData == null)
             {
                 MessageBox.Show(CommunicationError);
                 return;
@@ -1237,7 +1237,7 @@ namespace CyroFen
             int[] LookupArray = new int[FileLength];
             for (int Index = 0; Index < FileLength; Index++)
             {
-                LookupArray[Index] = (HistoryArray1[Index * 2] << 8) + HistoryArray1[Index * 2 + 1];
+                LookupArray[Index] = (LookupData[Index * 2] << 8) + LookupData[Index * 2 + 1];
             }
 
             saveFileDialog1.InitialDirectory = Path.GetDirectoryName(Application.ExecutablePath) + "\\DataDumps";
