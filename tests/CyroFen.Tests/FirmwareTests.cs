@@ -79,7 +79,7 @@ namespace CyroFen.Tests
         [Fact]
         public void BootloaderThatIsMissingOrEndsWithoutItsAnswerLeavesTheProgramWorking()
         {
-            string bootloader = Path.Combine(Path.GetDirectoryName(typeof(frmPCInterface).Assembly.Location), "BootLoader", "AN1310cl.exe");
+            string bootloader = Path.Combine(StartTests.Folder, "BootLoader", "AN1310cl.exe");
             string[] scripts =
             {
                 null,                                                                   // not there

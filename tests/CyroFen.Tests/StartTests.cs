@@ -7,7 +7,7 @@ namespace CyroFen.Tests
 {
     public class StartTests
     {
-        static string Folder { get { return Path.GetDirectoryName(typeof(frmPCInterface).Assembly.Location); } }
+        internal static string Folder { get { return Path.GetDirectoryName(typeof(frmPCInterface).Assembly.Location); } }
 
         internal static void FreshSettings(string debug = "False")
         {
